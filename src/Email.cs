@@ -504,8 +504,6 @@ namespace TEMPerV21
             SmtpClient client = new SmtpClient();
             client.Host = Settings.Default.popsmtp;
 
-            client.UseDefaultCredentials = true;
-
             // Gmail needs port 587 with SSL. Every host except mail.obtafen.com gets SSL on the
             // default port.
             if (client.Host == "smtp.gmail.com")
@@ -520,9 +518,7 @@ namespace TEMPerV21
 
             try
             {
-                // Setting Credentials after UseDefaultCredentials replaces the default
-                // credentials, so the explicit login is what is sent. The full address is used as
-                // the login name.
+                // The explicit login is what is sent; the full address is used as the login name.
                 client.Credentials = new System.Net.NetworkCredential(fromAddress, password);//fromAddress作为邮件头显示的address
 
                 client.Send(message);
@@ -795,8 +791,7 @@ namespace TEMPerV21
             try
             {
                 // All five fields must be non-empty. When they are, but the recipient fails the
-                // validAtSym check, control falls through to the final return true, so validation
-                // still passes.
+                // validAtSym check, control falls through to the final return false.
                 if (tbx_sendEMailName.Text != "" && textBox4.Text != "" && tbx_receviceEmailName.Text != "" &&
                     tbx_sendEMailPassword.Text != "" && textBox5.Text != "")     //判断邮箱信息是否符合要求
                 {
@@ -831,7 +826,7 @@ namespace TEMPerV21
             {
                 return false;
             }
-            return true;
+            return false;
         }
 
         private void tbx_TimeInterval_MaskInputRejected(object sender, MaskInputRejectedEventArgs e)
