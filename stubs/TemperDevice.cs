@@ -10,7 +10,7 @@ namespace TEMPerV21
 {
     public class TemperDevice
     {
-        public string FileName = "temper-device.txt";
+        private const string FileName = "temper-device.txt";
 
         public bool Read(out int type, out double inner, out double outer, out DateTime time)
         {
