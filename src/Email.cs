@@ -470,73 +470,75 @@ namespace TEMPerV21
         public void SendMail()
         {
             MailMessage message = new MailMessage();
+            SmtpClient client = new SmtpClient();
             // The sender address is assembled from the account name and the domain box, for
             // example "user" + "@" + "gmail.com". An empty part yields an address that MailAddress
-            // may reject; that throws outside the try and is not counted as a failure.
+            // may reject; that throws inside the try and is counted as a failure.
             string fromAddress = tbx_sendEMailName.Text.Trim() + "@" + textBox5.Text.Trim();//发送人邮箱
             string password = tbx_sendEMailPassword.Text.Trim();//用于smtp登录的用户名密码 
             string firstAddress = tbx_receviceEmailName.Text.Trim();//接收人邮箱账号 
             string SecondAddress = tbx_receviceEmailName2.Text.Trim();
 
-            // 发件人地址
-            message.From = new MailAddress(fromAddress);
-
-            // The first recipient is required; only the second one is optional. An empty first
-            // address throws before the try block, so it is never counted.
-            message.To.Add(firstAddress);
-
-            // 是否添加了第二个邮箱
-            if (SecondAddress != null && SecondAddress != "")
-            {
-                message.To.Add(SecondAddress);
-            }
-
-            // 邮件的标题
-            string subject = "";
-
-            if (temper.type == 2)
-                subject = "TEMPer " + Settings.Default.sendName;
-            else
-                subject = "TEMPer2 " + Settings.Default.sendName;
-
-            message.Subject = subject;
-            message.Body = sendMessageToEmail();   // 邮件内容
-            SmtpClient client = new SmtpClient();
-            client.Host = Settings.Default.popsmtp;
-
-            // Gmail needs port 587 with SSL. Every host except mail.obtafen.com gets SSL on the
-            // default port.
-            if (client.Host == "smtp.gmail.com")
-            {
-                client.Port = 587;
-                client.EnableSsl = true;
-            }
-            else if (client.Host != "mail.obtafen.com")
-            {
-                client.EnableSsl = true;
-            }
-
             try
             {
+                // 发件人地址
+                message.From = new MailAddress(fromAddress);
+
+                // The first recipient is required; only the second one is optional. An empty first
+                // address throws and is counted as a failure.
+                message.To.Add(firstAddress);
+
+                // 是否添加了第二个邮箱
+                if (SecondAddress != null && SecondAddress != "")
+                {
+                    message.To.Add(SecondAddress);
+                }
+
+                // 邮件的标题
+                string subject = "";
+
+                if (temper.type == 2)
+                    subject = "TEMPer " + Settings.Default.sendName;
+                else
+                    subject = "TEMPer2 " + Settings.Default.sendName;
+
+                message.Subject = subject;
+                message.Body = sendMessageToEmail();   // 邮件内容
+                client.Host = Settings.Default.popsmtp;
+
+                // Gmail needs port 587 with SSL. Every host except mail.obtafen.com gets SSL on the
+                // default port.
+                if (client.Host == "smtp.gmail.com")
+                {
+                    client.Port = 587;
+                    client.EnableSsl = true;
+                }
+                else if (client.Host != "mail.obtafen.com")
+                {
+                    client.EnableSsl = true;
+                }
+
                 // The explicit login is what is sent; the full address is used as the login name.
                 client.Credentials = new System.Net.NetworkCredential(fromAddress, password);//fromAddress作为邮件头显示的address
 
                 client.Send(message);
 
-                // The ii/jj counters are changed from send threads that can run at the same time;
-                // the label shows them as successes/total, for example 3/5.
-                ii++;   // 发送成功＋1
+                // The ii/jj counters are changed from send threads that can run at the same time, so
+                // they are incremented atomically; the label shows them as successes/total, e.g. 3/5.
+                Interlocked.Increment(ref ii);   // 发送成功＋1
             }
             catch (SmtpException)
             {
-                jj++;   // 发送失败＋1
+                Interlocked.Increment(ref jj);   // 发送失败＋1
             }
             catch (Exception)
             {
-                jj++;
+                Interlocked.Increment(ref jj);
             }
             finally
             {
+                client.Dispose();
+                message.Dispose();
                 // 显示发送成功个数的文本框
                 ChangeText change = new ChangeText(lblText);
                 // SendMail runs on a background thread, so updating the label has to be marshalled

@@ -186,6 +186,7 @@ public class EmailTests : IDisposable
         Settings.Default.Reload();
         Assert.Equal("c@example.com", Settings.Default.toemail);
         Assert.Equal("secret", Settings.Default.fromemailpassword);
+        Assert.NotEqual("secret", Settings.Default["fromemailpassword"]);
     }
 
     [Fact]
@@ -276,6 +277,10 @@ public class EmailTests : IDisposable
         Tick(email, "timer1by1Email");
         PumpUntil(() => Counter() == "0/1");
         Assert.Equal("0/1", Counter());
+        Find<TextBox>(email, "tbx_receviceEmailName2").Text = "bob";
+        Tick(email, "timer1by1Email");
+        PumpUntil(() => Counter() == "0/2");
+        Assert.Equal("0/2", Counter());
 
         Find<TextBox>(email, "tbx_sendEMailPassword").Text = "";
         Tick(email, "timer1by1Email");

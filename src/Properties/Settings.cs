@@ -1,3 +1,7 @@
+using System;
+using System.Security.Cryptography;
+using System.Text;
+
 namespace TEMPerV21.Properties
 {
     internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase
@@ -17,12 +21,18 @@ namespace TEMPerV21.Properties
             set { this["fromemail"] = value; }
         }
 
+        // Kept encrypted for the current user; a password saved in plain text before is read as it is.
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]
         public string fromemailpassword
         {
-            get { return ((string)(this["fromemailpassword"])); }
-            set { this["fromemailpassword"] = value; }
+            get
+            {
+                string stored = ((string)(this["fromemailpassword"]));
+                try { return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(stored), null, DataProtectionScope.CurrentUser)); }
+                catch (Exception) { return stored; }
+            }
+            set { this["fromemailpassword"] = Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(value), null, DataProtectionScope.CurrentUser)); }
         }
 
         [global::System.Configuration.UserScopedSettingAttribute()]
