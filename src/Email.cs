@@ -906,8 +906,6 @@ namespace TEMPerV21
             //检查当前软件能否正确发送邮件
             bool _email = checkEmailInputInfo();
 
-            bool _tempType = TEMPer2.language;
-
             if (_email)
             {
                 ThreadEmail = new Thread(new ThreadStart(SendMail));

@@ -32,7 +32,6 @@ namespace TEMPerV21
 
         public int type = 0;                          //设备类型: 1,3 有内置和外置传感器; 2 只有一个
         public double temp = 0;                       //内置(或唯一)温度
-        public static bool language = false;
         public static VSensor vsensor = new VSensor(); //外置(或唯一)温度
         public Email email = null;
         private TemperDevice device = new TemperDevice();
