@@ -555,7 +555,7 @@ namespace TEMPerV21
             // Type 2 has one sensor. Types 1 and 3 report inner and outer readings. Any other type
             // produces an empty body.
             if (temper.type == 2)
-                MESSAGE = tbx_say.Text.ToString() + ":  \n"
+                MESSAGE = tbx_say.Text + ":  \n"
                     + TEMPer2.vsensor.Time + "\n"
                     + "Temp:\t" + temper.lb_currentTemper.Text+ "\n"
                     + "Max:\t" + temper.lb_maxTemper.Text + "\n"
@@ -563,7 +563,7 @@ namespace TEMPerV21
                     + "Avg:\t" + temper.lb_avgTemper.Text + "\n";
 
             else if (temper.type == 1 || temper.type == 3)
-                MESSAGE = tbx_say.Text.ToString() + ":  \n"
+                MESSAGE = tbx_say.Text + ":  \n"
                     + TEMPer2.vsensor.Time + "\n"
                     + "InnerTemp:\t" + temper.lb_currentTemper.Text + "\n"
                     + "Max:\t" + temper.lb_maxTemper.Text + "\n"
@@ -873,8 +873,8 @@ namespace TEMPerV21
                 tbx_TimeInterval.Text = System.Convert.ToString(hScrollBar_EmailInterval.Value);
                 textBox_S_M_H.Text = "seconds";
 
-                timer1by1Email.Interval =(int) hScrollBar_EmailInterval.Value *1000;
-                timerAlarmEmail.Interval = (int)hScrollBar_EmailInterval.Value * 1000;
+                timer1by1Email.Interval = hScrollBar_EmailInterval.Value *1000;
+                timerAlarmEmail.Interval = hScrollBar_EmailInterval.Value * 1000;
                 label_timer1by1emailInterval.Text = System.Convert.ToString(timer1by1Email.Interval);
             }
             if (hScrollBar_EmailInterval.Value >= 60 && hScrollBar_EmailInterval.Value < 119)
@@ -884,8 +884,8 @@ namespace TEMPerV21
                 tbx_TimeInterval.Text = System.Convert.ToString(hScrollBar_EmailInterval.Value - 60 + 1);
                 textBox_S_M_H.Text = "minuts";
 
-                timer1by1Email.Interval = ((int)hScrollBar_EmailInterval.Value - 60 + 1) * 1000 * 60;
-                timerAlarmEmail.Interval = ((int)hScrollBar_EmailInterval.Value - 60 + 1) * 1000 * 60;
+                timer1by1Email.Interval = (hScrollBar_EmailInterval.Value - 60 + 1) * 1000 * 60;
+                timerAlarmEmail.Interval = (hScrollBar_EmailInterval.Value - 60 + 1) * 1000 * 60;
                 label_timer1by1emailInterval.Text = System.Convert.ToString(timer1by1Email.Interval);
             }
             if (hScrollBar_EmailInterval.Value >= 119 && hScrollBar_EmailInterval.Value <= 180)
@@ -894,8 +894,8 @@ namespace TEMPerV21
                 // ms, which is still below int.MaxValue, so the multiplication cannot overflow.
                 tbx_TimeInterval.Text = System.Convert.ToString(hScrollBar_EmailInterval.Value - 119 + 1);
                 textBox_S_M_H.Text = "hours";
-                timer1by1Email.Interval = ((int)hScrollBar_EmailInterval.Value - 119 + 1) * 3600 * 1000;
-                timerAlarmEmail.Interval = ((int)hScrollBar_EmailInterval.Value - 119 + 1) * 3600 * 1000;
+                timer1by1Email.Interval = (hScrollBar_EmailInterval.Value - 119 + 1) * 3600 * 1000;
+                timerAlarmEmail.Interval = (hScrollBar_EmailInterval.Value - 119 + 1) * 3600 * 1000;
                 label_timer1by1emailInterval.Text = System.Convert.ToString(timer1by1Email.Interval);
             }
         }
@@ -923,8 +923,7 @@ namespace TEMPerV21
 
             // The countdown is reset to the full interval after every tick, whatever the send
             // result was.
-            int temp = 0;
-            temp = timer1by1Email.Interval / 1000;
+            int temp = timer1by1Email.Interval / 1000;
             progressBar_emailRemain.Maximum = temp;
             progressBar_emailRemain.Value = temp;
             label_Remain.Text = System.Convert.ToString(temp);
