@@ -61,8 +61,8 @@ namespace TEMPerV21
         private Label label1;
         private Label label2;
 
-        private int ii = 0; //成功个数
-        private int jj = 0; //失败个数
+        private int sentCount = 0; //成功个数
+        private int failedCount = 0; //失败个数
         public bool? HIsAlarmInside = null;   //内置高温报警
         public bool? LIsAlarmInside = null;   //内置低温报警
         public bool? HIsAlarmOuter = null;    //外置高温报警
@@ -378,7 +378,7 @@ namespace TEMPerV21
             resources.ApplyResources(this.checkBox_Emailenable, "checkBox_Emailenable");
             this.checkBox_Emailenable.Name = "checkBox_Emailenable";
             this.checkBox_Emailenable.UseVisualStyleBackColor = true;
-            this.checkBox_Emailenable.CheckedChanged += new System.EventHandler(this.checkBox1_CheckedChanged);
+            this.checkBox_Emailenable.CheckedChanged += new System.EventHandler(this.checkBox_Emailenable_CheckedChanged);
             // 
             // groupBox3
             // 
@@ -459,11 +459,11 @@ namespace TEMPerV21
             this.PerformLayout();
         }
 
-        public void lblText(Label lbltext, Int32 ii, Int32 jj)
+        public void lblText(Label lbltext, Int32 sentCount, Int32 failedCount)
         {
-            // Shows successes over total attempts: ii = 3 and jj = 2 display as "3/5". The
-            // parameters hide the fields of the same name.
-            lbltext.Text = System.Convert.ToString(ii) + "/" + System.Convert.ToString(ii + jj);
+            // Shows successes over total attempts: sentCount = 3 and failedCount = 2 display as
+            // "3/5". The parameters hide the fields of the same name.
+            lbltext.Text = System.Convert.ToString(sentCount) + "/" + System.Convert.ToString(sentCount + failedCount);
         }
 
         // 发送邮件
@@ -523,17 +523,18 @@ namespace TEMPerV21
 
                 client.Send(message);
 
-                // The ii/jj counters are changed from send threads that can run at the same time, so
-                // they are incremented atomically; the label shows them as successes/total, e.g. 3/5.
-                Interlocked.Increment(ref ii);   // 发送成功＋1
+                // The sentCount/failedCount counters are changed from send threads that can run at
+                // the same time, so they are incremented atomically; the label shows them as
+                // successes/total, e.g. 3/5.
+                Interlocked.Increment(ref sentCount);   // 发送成功＋1
             }
             catch (SmtpException)
             {
-                Interlocked.Increment(ref jj);   // 发送失败＋1
+                Interlocked.Increment(ref failedCount);   // 发送失败＋1
             }
             catch (Exception)
             {
-                Interlocked.Increment(ref jj);
+                Interlocked.Increment(ref failedCount);
             }
             finally
             {
@@ -544,7 +545,7 @@ namespace TEMPerV21
                 // SendMail runs on a background thread, so updating the label has to be marshalled
                 // to the UI thread through Invoke. If the form handle has been destroyed, this
                 // call throws from inside finally.
-                this.Invoke(change, new object[] { this.lb_allmail, ii, jj });
+                this.Invoke(change, new object[] { this.lb_allmail, sentCount, failedCount });
             }
         }
 
@@ -835,7 +836,7 @@ namespace TEMPerV21
         {
         }
 
-        private void checkBox1_CheckedChanged(object sender, EventArgs e)
+        private void checkBox_Emailenable_CheckedChanged(object sender, EventArgs e)
         {
             // Unchecking the enable box disables the mode group and clears both modes; their
             // handlers then stop the timers.

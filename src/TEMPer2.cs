@@ -6,7 +6,7 @@ using TEMPerV21.Properties;
 namespace TEMPerV21
 {
     // SendMail 通过它在界面线程上更新发送计数
-    public delegate void ChangeText(Label lbltext, Int32 ii, Int32 jj);
+    public delegate void ChangeText(Label lbltext, Int32 sentCount, Int32 failedCount);
 
     // 主界面: 内置与外置传感器的当前、最高、最低、平均温度和日志
     public class TEMPer2 : Form
